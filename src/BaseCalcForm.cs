@@ -394,12 +394,12 @@ namespace BaseCalc
 		{
 			getData();
 
-			if ((dDMax > dDMin) && (dLensF > 0))
+			if ((dDMax > dDMin) && (dSB > 0))
 			{
 				// Units: dMaofd mm, dDMin/dDMax m, dSB cm, dLensF mm times dLensFF; the factor 100
 				// reconciles them. Example: 1.5 mm, 1.95 m to 999999 m, 6.5 cm gives about 45 mm.
-				dLensF = (100 * dMaofd) * (dDMax * dDMin) / (dDMax - dDMin) / dSB;
-				edtLensF.Text = toString(dLensF / dLensFF, 1);
+				dLensF = (100 * dMaofd) * (dDMax * dDMin) / (dDMax - dDMin) / dSB / dLensFF;
+				edtLensF.Text = toString(dLensF, 1);
 				calcRatio();
 			}
 			else

@@ -117,6 +117,26 @@ namespace BaseCalc.Tests
 		}
 
 		[Test]
+		public void CalcLensFGuardAndFactor()
+		{
+			// The guard checks the base it divides by, not the lens field it fills.
+			Type("edtLensF", "Error!");
+			Click("btnCalcF");
+			Assert.AreEqual("45", Shown("edtLensF"));
+			Type("edtBase", "");
+			Click("btnCalcF");
+			Assert.AreEqual("Error!", Shown("edtLensF"));
+
+			// The lens box holds the focal length before the factor, also once redisplayed.
+			Type("edtBase", "6.5");
+			Type("edtLensFF", "2");
+			Click("btnCalcF");
+			Assert.AreEqual("22.5", Shown("edtLensF"));
+			Choose("rbImperial");
+			Assert.AreEqual(new string[] { "22.5", "2" }, new string[] { Shown("edtLensF"), Shown("edtLensFF") });
+		}
+
+		[Test]
 		public void CalcDMin()
 		{
 			Enter("1.5", "50", "", "10", "6");
