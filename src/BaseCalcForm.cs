@@ -378,11 +378,8 @@ namespace BaseCalc
 					d = Math.Round(d, (d < 10) ? 2 : (d < 100) ? 1 : 0);
 					s = d.ToString();
 					break;
-				case 5: // SB/Dmin in mm or inch
-					if (_bMetric)
-						d *= 100;
-					else
-						d *= 12;
+				case 5: // dMin in m over SB in cm, the same in either unit system.
+					d *= 100;
 					d = Math.Round(d, 0);
 					s = d.ToString();
 					break;
@@ -485,8 +482,8 @@ namespace BaseCalc
 
 		private void calcRatio()
 		{
-			// Ratio is dMin in m over base in cm; type 5 multiplies by 100 (metric) or 12
-			// (imperial, ft over in), so 1.95 m over 6.5 cm shows "1/30".
+			// Ratio is dMin in m over base in cm, both stored in metric units; type 5 multiplies
+			// by 100 in either unit system, so 1.95 m over 6.5 cm shows "1/30".
 			edtRatio.Text = "1/" + toString(dDMin / dSB, 5);
 		}
 

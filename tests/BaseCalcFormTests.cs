@@ -191,8 +191,11 @@ namespace BaseCalc.Tests
 		{
 			Choose("rbImperial");
 			AssertUnits("in", "ft", "in");
-			Assert.AreEqual(new string[] { "0.059", "45", "6.4", "999999", "2.56" },
-				new string[] { Shown("edtMAOFD"), Shown("edtLensF"), Shown("edtDMin"), Shown("edtDMax"), Shown("edtBase") });
+			AssertShown("0.059", "45", "6.4", "999999", "2.56", "1/30");
+
+			// The ratio has no unit: a Calc in Imperial shows the one it shows in Metric.
+			Click("btnCalcBase");
+			Assert.AreEqual("1/30", Shown("edtRatio"));
 		}
 
 		[Test]
