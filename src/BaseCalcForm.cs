@@ -330,7 +330,8 @@ namespace BaseCalc
 			_sConfigFile = _sConfigFile.Replace(".exe", ".config");
 			if (_sConfigFile.Length >= 8 && _sConfigFile.Substring(0, 8).ToLower().Equals("file:///"))
 			{
-				_sConfigFile = _sConfigFile.Remove(0, 8);
+				// "file:///C:/..." on Windows; on Unix the third slash starts the path.
+				_sConfigFile = _sConfigFile.Remove(0, Path.DirectorySeparatorChar == '/' ? 7 : 8);
 			}
 
 			initData(true);

@@ -212,6 +212,29 @@ namespace BaseCalc.Tests
 		}
 
 		[Test]
+		public void SaveAndLoadSettings()
+		{
+			Choose("rbImperial");
+			Type("edtDMin", "10");
+			Click("btnCalcBase");
+			Click("menuSave");
+			Assert.IsTrue(File.Exists(ConfigFile), ConfigFile);
+
+			Type("edtMAOFD", "3");
+			Click("menuReset");
+			Click("menuLoad");
+			AssertUnits("in", "ft", "in");
+			AssertShown("0.059", "45", "10", "999999", "4", "1/30");
+
+			// The next start reads the file too.
+			form.Dispose();
+			form = new BaseCalcForm();
+			form.Show();
+			AssertUnits("in", "ft", "in");
+			AssertShown("0.059", "45", "10", "999999", "4", "1/30");
+		}
+
+		[Test]
 		public void AboutShowsModalBoxThatOKCloses()
 		{
 			// The first tick answers the box; a second one means OK left it open, and closes it.
