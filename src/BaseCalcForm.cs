@@ -628,7 +628,7 @@ namespace BaseCalc
 
 			try
 			{
-				fs = new FileStream(_sConfigFile, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+				fs = new FileStream(_sConfigFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 				xmlRdr = new XmlTextReader(fs);
 				xmlRdr.XmlResolver = null;
 
@@ -668,16 +668,21 @@ namespace BaseCalc
 							break;
 					}
 				}
-
-				// Only reached when reading succeeds; the catches below handle only a missing file
-				// or directory.
-				xmlRdr.Close(); // Closes both xmlRdr and fs.
 			}
 			catch (System.IO.DirectoryNotFoundException)
 			{
 			}
 			catch (System.IO.FileNotFoundException)
 			{
+			}
+			// A malformed file keeps the values read before the fault.
+			catch (System.Xml.XmlException)
+			{
+			}
+			finally
+			{
+				if (xmlRdr != null)
+					xmlRdr.Close(); // Closes both xmlRdr and fs.
 			}
 
 			return (bRet);

@@ -232,6 +232,13 @@ namespace BaseCalc.Tests
 			form.Show();
 			AssertUnits("in", "ft", "in");
 			AssertShown("0.059", "45", "10", "999999", "4", "1/30");
+
+			// A cut-off file still starts, with what it read before the break.
+			File.WriteAllText(ConfigFile, "<configuration><appSettings><add key=\"MAOFD\" value=\"2\"/>");
+			form.Dispose();
+			form = new BaseCalcForm();
+			form.Show();
+			AssertShown("2", "45", "1.95", "999999", "6.5", "1/30");
 		}
 
 		[Test]
