@@ -746,13 +746,23 @@ namespace BaseCalc
 				xmlWtr.WriteEndElement();
 
 				xmlWtr.Flush();
-				xmlWtr.Close();
 			}
 			catch (System.IO.DirectoryNotFoundException)
 			{
 			}
 			catch (System.IO.FileNotFoundException)
 			{
+			}
+			catch (System.IO.IOException)
+			{
+			}
+			catch (System.UnauthorizedAccessException)
+			{
+			}
+			finally
+			{
+				if (xmlWtr != null)
+					xmlWtr.Close();
 			}
 		}
 

@@ -239,6 +239,18 @@ namespace BaseCalc.Tests
 			form = new BaseCalcForm();
 			form.Show();
 			AssertShown("2", "45", "1.95", "999999", "6.5", "1/30");
+
+			// A save that cannot write, here a folder in the file's place, leaves the program running.
+			File.Delete(ConfigFile);
+			Directory.CreateDirectory(ConfigFile);
+			try
+			{
+				Assert.DoesNotThrow(delegate { Click("menuSave"); });
+			}
+			finally
+			{
+				Directory.Delete(ConfigFile);
+			}
 		}
 
 		[Test]
