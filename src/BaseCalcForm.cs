@@ -358,7 +358,7 @@ namespace BaseCalc
 				case 2: // m to ft.
 					if (!_bMetric)
 						d /= 0.3048;
-					d = d = Math.Round(d, (d < 10) ? 2 : (d < 100) ? 1 : 0);
+					d = Math.Round(d, (d < 10) ? 2 : (d < 100) ? 1 : 0);
 					s = d.ToString();
 					break;
 				case 3: // m to ft.
