@@ -634,8 +634,7 @@ namespace BaseCalc
 
 				while (xmlRdr.Read())
 				{
-					XmlNodeType xmlType = xmlRdr.NodeType;
-					switch (xmlType)
+					switch (xmlRdr.NodeType)
 					{
 						// A bad or missing attribute skips just that element, leaving earlier
 						// values intact.
@@ -698,8 +697,7 @@ namespace BaseCalc
 
 			try
 			{
-				Encoding asciiEncoding = Encoding.ASCII;
-				xmlWtr = new XmlTextWriter(_sConfigFile, asciiEncoding);
+				xmlWtr = new XmlTextWriter(_sConfigFile, Encoding.ASCII);
 				xmlWtr.Formatting = Formatting.Indented;
 				xmlWtr.Indentation = 4;
 
