@@ -20,13 +20,13 @@ namespace BaseCalc
 		private System.Windows.Forms.TextBox edtMAOFD;
 		private System.Windows.Forms.TextBox edtBase;
 		private Button btnCalcBase;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuFile;
 		private System.Windows.Forms.MenuItem menuItemExit;
 		private System.Windows.Forms.MainMenu mainMenu1;
 		private Button btnCalcMAOFD;
 		private System.Windows.Forms.MenuItem menuLoad;
 		private System.Windows.Forms.MenuItem menuSave;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MenuItem menuSeparator;
 		private System.Windows.Forms.TextBox edtLensF;
 		private System.Windows.Forms.TextBox edtLensFF;
 
@@ -43,8 +43,8 @@ namespace BaseCalc
 		private Label lblDMax;
 		private Label lblMAOFD;
 		private Label lblBase;
-		private Label label1;
-		private Label label2;
+		private Label lblTimes;
+		private Label lblRatio;
 		private System.Windows.Forms.RadioButton rbImperial;
 		private System.Windows.Forms.TextBox edtRatio;
 
@@ -68,11 +68,11 @@ namespace BaseCalc
 		{ 
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(BaseCalcForm));
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.menuFile = new System.Windows.Forms.MenuItem();
 			this.menuLoad = new System.Windows.Forms.MenuItem();
 			this.menuSave = new System.Windows.Forms.MenuItem();
 			this.menuReset = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.menuSeparator = new System.Windows.Forms.MenuItem();
 			this.menuItemAbout = new System.Windows.Forms.MenuItem();
 			this.menuItemExit = new System.Windows.Forms.MenuItem();
 			this.lblLensF = new System.Windows.Forms.Label();
@@ -94,23 +94,23 @@ namespace BaseCalc
 			this.rbMetric = new System.Windows.Forms.RadioButton();
 			this.rbImperial = new System.Windows.Forms.RadioButton();
 			this.edtLensFF = new System.Windows.Forms.TextBox();
-			this.label1 = new System.Windows.Forms.Label();
-			this.label2 = new System.Windows.Forms.Label();
+			this.lblTimes = new System.Windows.Forms.Label();
+			this.lblRatio = new System.Windows.Forms.Label();
 			this.edtRatio = new System.Windows.Forms.TextBox();
 			// 
 			// mainMenu1
 			// 
-			this.mainMenu1.MenuItems.Add(this.menuItem1);
+			this.mainMenu1.MenuItems.Add(this.menuFile);
 			// 
-			// menuItem1
+			// menuFile
 			// 
-			this.menuItem1.MenuItems.Add(this.menuLoad);
-			this.menuItem1.MenuItems.Add(this.menuSave);
-			this.menuItem1.MenuItems.Add(this.menuReset);
-			this.menuItem1.MenuItems.Add(this.menuItem2);
-			this.menuItem1.MenuItems.Add(this.menuItemAbout);
-			this.menuItem1.MenuItems.Add(this.menuItemExit);
-			this.menuItem1.Text = "File";
+			this.menuFile.MenuItems.Add(this.menuLoad);
+			this.menuFile.MenuItems.Add(this.menuSave);
+			this.menuFile.MenuItems.Add(this.menuReset);
+			this.menuFile.MenuItems.Add(this.menuSeparator);
+			this.menuFile.MenuItems.Add(this.menuItemAbout);
+			this.menuFile.MenuItems.Add(this.menuItemExit);
+			this.menuFile.Text = "File";
 			// 
 			// menuLoad
 			// 
@@ -127,9 +127,9 @@ namespace BaseCalc
 			this.menuReset.Text = "Reset values";
 			this.menuReset.Click += new System.EventHandler(this.menuReset_Click);
 			// 
-			// menuItem2
+			// menuSeparator
 			// 
-			this.menuItem2.Text = "-";
+			this.menuSeparator.Text = "-";
 			// 
 			// menuItemAbout
 			// 
@@ -264,18 +264,18 @@ namespace BaseCalc
 			this.edtLensFF.Size = new System.Drawing.Size(32, 20);
 			this.edtLensFF.Text = "1";
 			// 
-			// label1
+			// lblTimes
 			// 
-			this.label1.Location = new System.Drawing.Point(125, 46);
-			this.label1.Size = new System.Drawing.Size(8, 16);
-			this.label1.Text = "x";
-			this.label1.TextAlign = System.Drawing.ContentAlignment.TopRight;
+			this.lblTimes.Location = new System.Drawing.Point(125, 46);
+			this.lblTimes.Size = new System.Drawing.Size(8, 16);
+			this.lblTimes.Text = "x";
+			this.lblTimes.TextAlign = System.Drawing.ContentAlignment.TopRight;
 			// 
-			// label2
+			// lblRatio
 			// 
-			this.label2.Location = new System.Drawing.Point(0, 174);
-			this.label2.Size = new System.Drawing.Size(90, 20);
-			this.label2.Text = "Base/dMin ratio:";
+			this.lblRatio.Location = new System.Drawing.Point(0, 174);
+			this.lblRatio.Size = new System.Drawing.Size(90, 20);
+			this.lblRatio.Text = "Base/dMin ratio:";
 			// 
 			// edtRatio
 			// 
@@ -289,8 +289,8 @@ namespace BaseCalc
 			this.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(232)), ((System.Byte)(232)), ((System.Byte)(232)));
 			this.ClientSize = new System.Drawing.Size(236, 265);
 			this.Controls.Add(this.edtRatio);
-			this.Controls.Add(this.label2);
-			this.Controls.Add(this.label1);
+			this.Controls.Add(this.lblRatio);
+			this.Controls.Add(this.lblTimes);
 			this.Controls.Add(this.edtLensFF);
 			this.Controls.Add(this.rbImperial);
 			this.Controls.Add(this.rbMetric);
